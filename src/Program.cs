@@ -23,7 +23,7 @@ namespace CheckAvayaVPNAdpater
                     try
                     {
                         // Opened writable so SetValue can work; a subkey that denies write access
-                        // throws, and the catch below skips it and moves on.
+                        // throws, and the catch below reports it and moves on.
                         using (var sk = rk.OpenSubKey(s, true))
                         {
                             foreach (string skValueName in sk.GetValueNames())
@@ -55,9 +55,9 @@ namespace CheckAvayaVPNAdpater
                             }
                         }
                     }
-                    catch
+                    catch (Exception e)
                     {
-                        
+                        Console.Error.WriteLine(path + @"\" + s + ": " + e.Message);
                     }
                 }
             }

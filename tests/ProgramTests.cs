@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.Win32;
@@ -32,5 +33,16 @@ public class ProgramTests
             Assert.Equal("nt_nvca", rk.OpenSubKey("0000").GetValue("ComponentId"));
             Assert.Equal("other", rk.OpenSubKey("0002").GetValue("ComponentId"));
         }
+
+        // Run as the user nobody, who may read the registry files but not write them: the failed
+        // write back is reported.
+        using (RegistryKey sk = Registry.LocalMachine.CreateSubKey(path + @"\0000"))
+            sk.SetValue("ComponentId", "NT_NVCA");
+        string exe = Path.Combine(registry, "Program.exe");
+        File.Copy(Assembly.Load("Program").Location, exe);
+        var start = new ProcessStartInfo("runuser", "-u nobody -- mono " + exe)
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        using (Process run = Process.Start(start))
+            Assert.Contains(path + @"\0000: ", run.StandardError.ReadToEnd());
     }
 }
