@@ -22,7 +22,8 @@ public class ProgramTests
 
         var output = new StringWriter();
         Console.SetOut(output);
-        Assembly.Load("Program").EntryPoint.Invoke(null, new object[] { new string[0] });
+        Assembly program = Assembly.Load("Program");
+        program.EntryPoint.Invoke(null, new object[] { new string[0] });
 
         string text = output.ToString(), nl = Environment.NewLine;
         Assert.Contains(path + @"\0000" + nl + "ComponentId = NT_NVCA <> nt_nvca, modify it" + nl, text);
@@ -39,9 +40,9 @@ public class ProgramTests
         using (RegistryKey sk = Registry.LocalMachine.CreateSubKey(path + @"\0000"))
             sk.SetValue("ComponentId", "NT_NVCA");
         string exe = Path.Combine(registry, "Program.exe");
-        File.Copy(Assembly.Load("Program").Location, exe);
+        File.Copy(program.Location, exe);
         var start = new ProcessStartInfo("runuser", "-u nobody -- mono " + exe)
-            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            { UseShellExecute = false, RedirectStandardError = true };
         using (Process run = Process.Start(start))
             Assert.Contains(path + @"\0000: ", run.StandardError.ReadToEnd());
     }
